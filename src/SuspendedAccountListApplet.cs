@@ -569,7 +569,7 @@ namespace Welririx.Billing
             /// <summary>
             /// Component is null.
             /// </summary>
-            public static long NULLComponent;
+            public const long NULLComponent = 4;
         }
         #endregion ResultCodes
     }
