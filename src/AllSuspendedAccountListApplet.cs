@@ -377,7 +377,7 @@ namespace Welririx.Billing
                                         // When a load fails, a FAILEDLoad error is added on top of
                                         // the load's own result, and the loop moves on to the next
                                         // row.
-                                        result += new Result(this, (long)ResultCodesApplet.FAILEDLoad,
+                                        result += new Result(this, ResultCodesApplet.FAILEDLoad,
                                             ResultSeverity.Error, "Account load FAILED in " +
                                             "OnClickUnsuspendAccounts.");
                                     }
@@ -417,7 +417,7 @@ namespace Welririx.Billing
             }
             else
             {
-                result = new Result(this, (long)ResultCodesApplet.FAILEDOperation,
+                result = new Result(this, ResultCodesApplet.FAILEDOperation,
                     ResultSeverity.Error, "FAILED to retrieve GridId in " +
                     "OnClickUnsuspendAccounts.");
             }

@@ -365,7 +365,7 @@ namespace Welririx.Billing
                                     }
                                     else
                                     {
-                                        result += new Result(this, (long)ResultCodesApplet.FAILEDLoad,
+                                        result += new Result(this, ResultCodesApplet.FAILEDLoad,
                                             ResultSeverity.Error, "Account load FAILED in " +
                                             "OnClickUnsuspendAccounts.");
                                     }
@@ -403,7 +403,7 @@ namespace Welririx.Billing
             }
             else
             {
-                result = new Result(this, (long)ResultCodesApplet.FAILEDOperation,
+                result = new Result(this, ResultCodesApplet.FAILEDOperation,
                     ResultSeverity.Error, "FAILED to retrieve GridId in " +
                     "OnClickUnsuspendAccounts.");
             }
