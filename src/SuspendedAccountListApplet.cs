@@ -457,7 +457,7 @@ namespace Welririx.Billing
                     // day shows midnight of that day.
                     suspendedAccounts.Rows.Add(new object[]{account.AccountKey,
                                                  account.Number,
-                                                 System.Convert.ToDateTime(account.SuspendDateTime).Date});
+                                                 account.SuspendDateTime.Date});
                 }
             }
             else
